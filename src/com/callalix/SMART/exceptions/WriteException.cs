@@ -1,0 +1,9 @@
+using System;
+
+namespace smart2_Firmware_Updater.com.callalix.smart.exceptions
+{
+    class WriteException : Exception
+    {
+        public WriteException(string message) : base(message) { }
+    }
+}
