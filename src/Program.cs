@@ -49,7 +49,7 @@ namespace smart2_Firmware_Updater {
             if (_updateFileString == null) {
                 _updateFileString = File.ReadAllText(Application.ExecutablePath);
                 String splitString = "ENDOFPROGRAM";
-                int start = _updateFileString.LastIndexOf(splitString);
+                int start = _updateFileString.LastIndexOf(splitString, StringComparison.Ordinal);
                 if (start == -1) {
                     MessageBox.Show("File corrupted - no embedded firmware data found."
                         + Environment.NewLine +

@@ -89,7 +89,7 @@ namespace smart2_Firmware_Updater
             }
 
             TypeSwitch.Do(e,
-                TypeSwitch.Case<DeviceNotFoundException>(delegate {
+                TypeSwitch.Case<DeviceNotFoundException>(delegate() {
                     MessageBoxError(
                         "Callalix smart could not be found. Please check:" + Environment.NewLine +
                         Environment.NewLine +
@@ -100,7 +100,7 @@ namespace smart2_Firmware_Updater
                     );
                     Environment.Exit(1);
                 }),
-                TypeSwitch.Case<TimeoutException>(delegate {
+                TypeSwitch.Case<TimeoutException>(delegate() {
                     MessageBoxError(
                         "Connection to smart lost (timeout)." + Environment.NewLine +
                         "Please check cable connection and restart the update program." + Environment.NewLine +
@@ -109,7 +109,7 @@ namespace smart2_Firmware_Updater
                     );
                     Environment.Exit(1);
                 }),
-                TypeSwitch.Case<ChecksumException>(delegate {
+                TypeSwitch.Case<ChecksumException>(delegate() {
                     MessageBoxError(
                         "Connection to smart lost (timeout)." + Environment.NewLine +
                         "Please check cable connection and restart the update program." + Environment.NewLine +
@@ -118,7 +118,7 @@ namespace smart2_Firmware_Updater
                     );
                     Environment.Exit(1);
                 }),
-                TypeSwitch.Case<UserAbortedException>(delegate {
+                TypeSwitch.Case<UserAbortedException>(delegate() {
                     MessageBoxSuccess("Program is now exiting.");
                     Environment.Exit(2);
                 }),
@@ -165,7 +165,7 @@ namespace smart2_Firmware_Updater
 
             if (Program._useAutoCom)
             {
-                IAutoCom autocom = rs.FindCOMAutoPort(115200, new smart2());
+                String autocom = rs.FindCOMAutoPort(115200, new smart2());
                 rs.OpenCOM(autocom, 115200);
             }
             else

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using ThreadState = System.Threading.ThreadState;
 
 namespace smart2_Firmware_Updater.com.callalix.smart
 {

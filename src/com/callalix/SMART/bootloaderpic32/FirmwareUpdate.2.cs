@@ -10,7 +10,7 @@ using smart2_Firmware_Updater.com.callalix.util;
 
 namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32
 {
-	class FirmwareUpdate : IFirmwareUpdate
+	partial class FirmwareUpdate : IFirmwareUpdate
 	{
 		private Commander _cmd;
 		private bool _completed = false;

@@ -10,9 +10,28 @@ using smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command;
 
 namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32 {
     partial class FirmwareUpdate : IFirmwareUpdate {
-        Commander _cmd;
-
         List<IntelHEX32.Entry> _writes;
+
+        bool _firmwareUpdateRunning = false;
+        bool _firmwareUpdateCancelled = false;
+
+        public event Action<FirmwareUpdateStatus> OnStatus;
+
+        FirmwareUpdateStatus status {
+            get { return currentStepStatus; }
+        }
+
+        void fireOnStatus() {
+            if (OnStatus != null) {
+                OnStatus(status);
+            }
+        }
+
+        byte[] ReadFully(System.IO.Stream input) {
+            System.IO.MemoryStream ms = new System.IO.MemoryStream();
+            input.CopyTo(ms);
+            return ms.ToArray();
+        }
 
         IntelHEX32 readFirmwareFile(String firmware) {
             return new IntelHEX32(firmware);
@@ -89,10 +108,6 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32 {
             fireOnStatus();
 
             this._firmwareUpdateRunning = false;
-        }
-
-        public void SetCommander(Commander c) {
-            this._cmd = c;
         }
 
         #endregion

@@ -1,0 +1,4 @@
+namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command {
+    interface IWrite {
+    }
+}
