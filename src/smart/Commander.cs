@@ -208,7 +208,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
                 }
 
                 frame.Enqueue((byte)readByte);
-                prev = (byte) readByte;
+                prev = (prev == EsqSeq.DLE) ? (byte) 0 : (byte) readByte; // an escaped DLE escapes nothing
             }
 
             return frame.ToArray();
@@ -229,7 +229,11 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             int checksum = 0;
             for (int i = 2; i < frame.Length - 2; i++)
             {
-                if (!EsqSeq.IsSpecialByte(frame[i + 1]) || frame[i] != EsqSeq.DLE)
+                if (frame[i] == EsqSeq.DLE)
+                {
+                    i++; // escaped byte follows
+                }
+                if (i < frame.Length - 2)
                 {
                     checksum += frame[i];
                 }
