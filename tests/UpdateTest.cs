@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
+using System.Threading;
 using smart2_Firmware_Updater.com.callalix.rs232;
 using smart2_Firmware_Updater.com.callalix.rs232.autocom;
 using smart2_Firmware_Updater.com.callalix.smart;
@@ -38,6 +40,28 @@ namespace smart2_Firmware_Updater.Tests {
                 Assert.Equal(e._data, cmd.Execute(read).getResult().buffer);
             }
             rs.CloseCOM();
+        }
+
+        [Fact]
+        public void FindsTheDevicePastPortsThatHangUpOrAnswerSomethingElse() {
+            Process hangsUp = Process.Start("socat", "PTY,link=COM1,raw,echo=0 \"SYSTEM:head -c 6 >/dev/null\"");
+            Process talks = Process.Start("socat", "PTY,link=COM2,raw,echo=0 SYSTEM:yes");
+            while (!File.Exists("COM1") || !File.Exists("COM2")) {
+                Thread.Sleep(100);
+            }
+            Object unhandled = null;
+            UnhandledExceptionEventHandler onUnhandled = (sender, e) => unhandled = e.ExceptionObject;
+            AppDomain.CurrentDomain.UnhandledException += onUnhandled;
+            try {
+                Assert.Equal(Device.PORT, new RS232NET().FindCOMAutoPort(115200, new smart2()));
+                Assert.Null(unhandled);
+            } finally {
+                AppDomain.CurrentDomain.UnhandledException -= onUnhandled;
+                foreach (Process p in new Process[] { hangsUp, talks }) {
+                    Process.Start("kill", "-TERM " + p.Id).WaitForExit();
+                    p.WaitForExit();
+                }
+            }
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
                     try {
                         Log("Send Magic Request");
                         this.WriteBytes(device.getMagicRequest());
-                    } catch (ThreadInterruptedException ex) {
+                    } catch (Exception ex) {
                         Log("Failed");
                     }
                 };
@@ -94,14 +94,15 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
                 }
                 Log("Success");
 
+                int[] response = null;
                 ThreadStart tStart2 = () => {
                     try {
                         Log("Read Magic Response");
                         while (this.ReadBytesAvailable() < device.getMagicResponse()[0].Length) {
                             Thread.Sleep(500);
                         }
-                        this.ReadBytes(device.getMagicResponse()[0].Length);
-                    } catch (ThreadInterruptedException ex) {
+                        response = this.ReadBytes(device.getMagicResponse()[0].Length);
+                    } catch (Exception ex) {
                         Log("Failed");
                     }
                 };
@@ -112,6 +113,11 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
                     while (t2.ThreadState != ThreadState.Stopped) {
                         Thread.Sleep(100);
                     }
+                    CloseCOM();
+                    continue;
+                }
+                if (response == null || !device.getMagicResponse().Exists(magic => magic.SequenceEqual(response))) {
+                    Log("Failed");
                     CloseCOM();
                     continue;
                 }

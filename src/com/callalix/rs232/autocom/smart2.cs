@@ -29,7 +29,7 @@ namespace smart2_Firmware_Updater.com.callalix.rs232.autocom {
                         0,
                         2,
                         1,100,
-                        0xFB,
+                        0x99,
                         4
                     }
                 };
