@@ -29,13 +29,13 @@ namespace smart2_Firmware_Updater.Tests {
         }
 
         [Fact]
-        public void PerformUpdateRefusesADeviceNotAtVersion2() {
+        public void PerformUpdateRefusesADeviceNeitherAtVersion2NorInBootloaderMode() {
             IFirmwareUpdate fw = UpdateForVersion(2);
-            device.Answer(0x00, 0x02, 0x01, 100);
+            device.Answer(0x00, 0x02, 0x01, 7);
 
             Exception e = Assert.Throws<Exception>(() => fw.PerformUpdate(new IntelHEX32(":00000001FF")));
 
-            Assert.Equal("Wrong smart2 Version: 100", e.Message);
+            Assert.Equal("Wrong smart2 Version: 7", e.Message);
         }
     }
 }

@@ -65,6 +65,24 @@ namespace smart2_Firmware_Updater.Tests {
         }
 
         [Fact]
+        public void UpdatesADeviceAlreadyInBootloaderMode() {
+            RS232NET rs = new RS232NET();
+            rs.OpenCOM(Device.PORT, 115200);
+            new Commander(rs).Execute(new Reset());
+            rs.CloseCOM();
+            rs.OpenCOM(rs.FindCOMAutoPort(115200, new smart2()), 115200);
+            Commander cmd = new Commander(rs);
+            Assert.Equal(100, ((ReadVersion)cmd.Execute(new ReadVersion())).getVersion().major);
+
+            IFirmwareUpdate fw = new FirmwareUpdateBroker(cmd).GetFirmwareUpdate();
+            fw.PerformUpdate(hex);
+
+            Assert.True(fw.UpdateHasCompleted());
+            Assert.Equal(2, ((ReadVersion)cmd.Execute(new ReadVersion())).getVersion().major);
+            rs.CloseCOM();
+        }
+
+        [Fact]
         public void UpdatesTheDeviceOnThePortTheUserChose() {
             SerialPort sp = new SerialPort(Path.GetFullPath(Device.PORT), 115200, Parity.None, 8, StopBits.One);
             IRS232 rs = new RS232NET(sp);

@@ -36,6 +36,8 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32
                 		ready = (ReadVersion)_cmd.Execute(new ReadVersion(), 5000, true);
 						break;
 					}
+					case 100: //already in bootloader mode
+						break;
 					default:
 		                throw new Exception("Wrong smart2 Version: " + ready.getVersion().major);
 			}
