@@ -1,4 +1,5 @@
 using smart2_Firmware_Updater.com.callalix.rs232;
+using smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command;
 using smart2_Firmware_Updater.com.callalix.smart.command;
 using smart2_Firmware_Updater.com.callalix.smart.exceptions;
 using smart2_Firmware_Updater.com.callalix.util;
@@ -14,7 +15,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
     class Commander
     {
 
-        private class EsqSeq
+        private class EscSeq
         {
             public const byte STX = 0x0F;
             public const byte ETX = 0x04;
@@ -24,9 +25,9 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             {
                 switch (b)
                 {
-                    case EsqSeq.STX:
-                    case EsqSeq.ETX:
-                    case EsqSeq.DLE:
+                    case EscSeq.STX:
+                    case EscSeq.ETX:
+                    case EscSeq.DLE:
                         return true;
                 }
                 return false;
@@ -47,14 +48,14 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             lock (syncLock)
             {
                 ReadVersion readVersionCmd = null;
-                if (cmd is smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command.VerifyProgramFlash)
+                if (cmd is VerifyProgramFlash)
                 {
                     readVersionCmd = (ReadVersion)Execute(new ReadVersion());
                 }
 
-                if (cmd is smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command.VerifyProgramFlash && readVersionCmd.getVersion().major == 100 && readVersionCmd.getVersion().minor == 1)
+                if (cmd is VerifyProgramFlash && readVersionCmd.getVersion().major == 100 && readVersionCmd.getVersion().minor == 1)
                 {
-                    Execute(new smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command.ReadExternalEEPROM(0, 1));
+                    Execute(new ReadExternalEEPROM(0, 1));
                 }
 
                 int tries = 2;
@@ -84,7 +85,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
                                 cmd.processBinary(body);
                             });
 
-                            if (cmd is smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command.VerifyProgramFlash && readVersionCmd.getVersion().major == 100 && readVersionCmd.getVersion().minor == 1)
+                            if (cmd is VerifyProgramFlash && readVersionCmd.getVersion().major == 100 && readVersionCmd.getVersion().minor == 1)
                             {
                                 ReceiveFrame(); // EEPROM command result
                             }
@@ -133,40 +134,39 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             return cmd;
         }
 
-        // cmd --> frame (Esquema-XP: recommended framing)
+        // cmd --> frame: STX STX, body (special bytes escaped by DLE), checksum, ETX
         protected byte[] CreateFrameFromCommand(Command cmd)
         {
             var buf = new Queue<byte>();
 
             // leading frame: STX STX
-            buf.Enqueue(EsqSeq.STX);
-            buf.Enqueue(EsqSeq.STX);
+            buf.Enqueue(EscSeq.STX);
+            buf.Enqueue(EscSeq.STX);
 
             int checksum = 0;
             foreach (var b in cmd.getBinary())
             {
-                if (EsqSeq.IsSpecialByte(b))
+                if (EscSeq.IsSpecialByte(b))
                 {
-                    buf.Enqueue(EsqSeq.DLE);
+                    buf.Enqueue(EscSeq.DLE);
                 }
-                checksum += (int)b;
+                checksum += b;
                 buf.Enqueue(b);
             }
 
-            // calc checksum: Esquema XP recommended algo (see a proper book for
-            // explanation of what is done here)
+            // calc checksum: two's complement of the sum of the body bytes
             checksum &= 0xFF; // binary AND 0xFF
             checksum = 0xFF - checksum + 1;
 
-            if (EsqSeq.IsSpecialByte((byte) checksum))
+            if (EscSeq.IsSpecialByte((byte) checksum))
             {
-                buf.Enqueue(EsqSeq.DLE);
+                buf.Enqueue(EscSeq.DLE);
             }
             
             buf.Enqueue((byte)(checksum & 0xFF)); // and only use LSB to avoid unwanted sign extension
 
             // frame end: ETX
-            buf.Enqueue(EsqSeq.ETX);
+            buf.Enqueue(EscSeq.ETX);
 
             return buf.ToArray();
         }
@@ -186,29 +186,29 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             }
 
             byte b;
-            if ((b = (byte)_rs.ReadByte()) != EsqSeq.STX)
+            if ((b = (byte)_rs.ReadByte()) != EscSeq.STX)
             {
                 throw new FatalResponseException("Unexpected character: " + b);
             }
-            frame.Enqueue(EsqSeq.STX);
-            if ((b = (byte)_rs.ReadByte()) != EsqSeq.STX)
+            frame.Enqueue(EscSeq.STX);
+            if ((b = (byte)_rs.ReadByte()) != EscSeq.STX)
             {
                 throw new FatalResponseException("Unexpected character: " + b);
             }
-            frame.Enqueue(EsqSeq.STX);
+            frame.Enqueue(EscSeq.STX);
 
             bool done = false;
             byte prev = 0;
             while (!done)
             {
                 int readByte = _rs.ReadByte();
-                if (readByte == EsqSeq.ETX && prev != EsqSeq.DLE) 
+                if (readByte == EscSeq.ETX && prev != EscSeq.DLE) 
                 {
                     done = true;
                 }
 
                 frame.Enqueue((byte)readByte);
-                prev = (prev == EsqSeq.DLE) ? (byte) 0 : (byte) readByte; // an escaped DLE escapes nothing
+                prev = (prev == EscSeq.DLE) ? (byte) 0 : (byte) readByte; // an escaped DLE escapes nothing
             }
 
             return frame.ToArray();
@@ -220,7 +220,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             byte[] body = new byte[frame.Length];
             int bodylen = 0;
 
-            if (frame[0] != EsqSeq.STX || frame[1] != EsqSeq.STX || frame[frame.Length - 1] != EsqSeq.ETX)
+            if (frame[0] != EscSeq.STX || frame[1] != EscSeq.STX || frame[frame.Length - 1] != EscSeq.ETX)
             {
                 throw new FatalResponseException("Invalid frame");
             }
@@ -229,7 +229,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
             int checksum = 0;
             for (int i = 2; i < frame.Length - 2; i++)
             {
-                if (frame[i] == EsqSeq.DLE)
+                if (frame[i] == EscSeq.DLE)
                 {
                     i++; // escaped byte follows
                 }
@@ -239,7 +239,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
                 }
             }
 
-            // Esquema XP recommended algo (see a proper book for explanation of what is done here)
+            // two's complement of the sum of the body bytes
             checksum = (~checksum + 1) & 0xFF;
 
             // verify checksum with received checksum (at the end of the response)
@@ -250,7 +250,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart
 
             for (int i = 0; i < frame.Length - 2; i++)
             {
-                if (frame[2 + i] == EsqSeq.DLE)
+                if (frame[2 + i] == EscSeq.DLE)
                 {
                     body[bodylen] = frame[2 + i + 1];
                     ++i;
