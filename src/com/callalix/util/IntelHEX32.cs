@@ -19,16 +19,16 @@ namespace smart2_Firmware_Updater.com.callalix.util {
         }
 
         private class RecordType {
-            public const int DATA = (int)0x00;
-            public const int END_OF_FILE = (int)0x01;
-            public const int EXTENDED_LINEAR_ADDRESS = (int)0x04;
+            public const int DATA = 0x00;
+            public const int END_OF_FILE = 0x01;
+            public const int EXTENDED_LINEAR_ADDRESS = 0x04;
         }
 
         public List<Entry> _list = new List<Entry>();
 
         public IntelHEX32(String data) {
             List<String> hex32fileEntries = new List<String>();
-            hex32fileEntries.AddRange(data.Split((char)0x3A));
+            hex32fileEntries.AddRange(data.Split(':'));
             hex32fileEntries.RemoveAt(0);
 
             AnalyseHexEntry(hex32fileEntries.GetEnumerator());
@@ -49,11 +49,11 @@ namespace smart2_Firmware_Updater.com.callalix.util {
                 String entry = hex32fileEntry.Current.ToString().Trim();
                 byte[] line = StringToByteArray(entry);
 
-                int len = (int)line[0];
+                int len = line[0];
                 int addr = 0;
-                addr += (int)(line[1] << 8);
-                addr += (int)line[2];
-                int type = (int)line[3];
+                addr += line[1] << 8;
+                addr += line[2];
+                int type = line[3];
                 byte[] data = new byte[len];
                 Array.Copy(line, 4, data, 0, len);
                 byte crcGiven = line[4 + len];
@@ -80,8 +80,8 @@ namespace smart2_Firmware_Updater.com.callalix.util {
                         break;
                     case RecordType.EXTENDED_LINEAR_ADDRESS:
                         additional_addr = 0;
-                        additional_addr += (int)data[0] << (3 * 8); //important regarding msb
-                        additional_addr += (int)data[1] << (2 * 8);
+                        additional_addr += data[0] << (3 * 8); //important regarding msb
+                        additional_addr += data[1] << (2 * 8);
                         break;
                     default:
                         throw new Exception("Unknown record type: " + type);

@@ -20,8 +20,8 @@ namespace smart2_Firmware_Updater.com.callalix.smart.command {
         public override void processBinary(byte[] body) {
             try {
                 this._v = new Version();
-                this._v.major = (int)body[3];
-                this._v.minor = (int)body[2];
+                this._v.major = body[3];
+                this._v.minor = body[2];
             } catch {
                 //sth. went wrong
                 throw new FatalResponseException("Unexpected result.");

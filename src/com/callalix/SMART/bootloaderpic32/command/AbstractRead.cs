@@ -44,16 +44,16 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command {
             }
 
             out_dlen = 0;
-            out_dlen += ((int)(body[2] & 0xff)) << 8;
-            out_dlen += (int)(body[1] & 0xff);
+            out_dlen += (body[2] & 0xff) << 8;
+            out_dlen += body[1] & 0xff;
 
             out_addr = 0;
-            out_addr += ((int)(body[6] & 0xff)) << 24;
-            out_addr += ((int)(body[5] & 0xff)) << 16;
-            out_addr += ((int)(body[4] & 0xff)) << 8;
-            out_addr += ((int)(body[3] & 0xff));
+            out_addr += (body[6] & 0xff) << 24;
+            out_addr += (body[5] & 0xff) << 16;
+            out_addr += (body[4] & 0xff) << 8;
+            out_addr += body[3] & 0xff;
 
-            int error = (int)body[7];
+            int error = body[7];
             if (error != 0) {
                 throw new ReadException("Warning: Error occured (Error code: " + error +")");
             }
@@ -70,9 +70,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command {
         }
 
         public override Result getResult() {
-            Result r = new Result(out_addr, out_dlen, out_buffer);
-
-            return r;
+            return new Result(out_addr, out_dlen, out_buffer);
         }
 
     }

@@ -22,7 +22,7 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32.command {
             }
 
             //Verifying failed
-            if (body[2] != (byte)1) {
+            if (body[2] != 1) {
                 throw new VerifyException("Verify failed");
             }
         }
