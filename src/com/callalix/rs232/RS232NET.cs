@@ -65,7 +65,7 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
             for (int comport = 1; comport < 100; comport++) {
                 try {
                     Log("Trying Open COM " + comport);
-                    this.OpenCOM(comport, 115200);
+                    this.OpenCOM(comport, baudrate);
                 } catch {
                     Log("Failed");
                     continue;
@@ -78,7 +78,7 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
                     try {
                         Log("Send Magic Request");
                         this.WriteBytes(device.getMagicRequest());
-                    } catch (Exception ex) {
+                    } catch (Exception) {
                         Log("Failed");
                     }
                 };
@@ -102,7 +102,7 @@ namespace smart2_Firmware_Updater.com.callalix.rs232 {
                             Thread.Sleep(500);
                         }
                         response = this.ReadBytes(device.getMagicResponse()[0].Length);
-                    } catch (Exception ex) {
+                    } catch (Exception) {
                         Log("Failed");
                     }
                 };

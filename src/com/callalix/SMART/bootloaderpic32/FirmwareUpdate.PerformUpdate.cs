@@ -25,21 +25,21 @@ namespace smart2_Firmware_Updater.com.callalix.smart.bootloaderpic32
 			
 		public void PerformUpdate(IntelHEX32 file)
 		{
-		    ReadVersion ready = (ReadVersion)_cmd.Execute(new ReadVersion(), 100, true);
+		    ReadVersion readVersion = (ReadVersion)_cmd.Execute(new ReadVersion(), 100, true);
 			
-			switch (ready.getVersion().major)
+			switch (readVersion.getVersion().major)
 			{
 				case 2:
 					{
 						_cmd.Execute(new Reset(), 5000, true);
 						Thread.Sleep(100);
-                		ready = (ReadVersion)_cmd.Execute(new ReadVersion(), 5000, true);
+                		readVersion = (ReadVersion)_cmd.Execute(new ReadVersion(), 5000, true);
 						break;
 					}
 					case 100: //already in bootloader mode
 						break;
 					default:
-		                throw new Exception("Wrong smart2 Version: " + ready.getVersion().major);
+		                throw new Exception("Wrong smart2 Version: " + readVersion.getVersion().major);
 			}
 		
 			overallStatus.setStatus("Begin").setMaximum(5);
