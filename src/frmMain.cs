@@ -1,6 +1,7 @@
 using smart2_Firmware_Updater.com.callalix.rs232;
 using smart2_Firmware_Updater.com.callalix.rs232.autocom;
 using smart2_Firmware_Updater.com.callalix.smart;
+using smart2_Firmware_Updater.com.callalix.smart.command;
 using smart2_Firmware_Updater.com.callalix.smart.exceptions;
 using smart2_Firmware_Updater.com.callalix.util;
 using smart2_Firmware_Updater.com.callalix.util.exceptions;
@@ -177,7 +178,7 @@ namespace smart2_Firmware_Updater
                 sp.StopBits = StopBits.One;
 
                 Form dlg = new frmChooseCOM(sp);
-                while (dlg.ShowDialog() == System.Windows.Forms.DialogResult.Abort)
+                while (dlg.ShowDialog() == DialogResult.Abort)
                 {
                 }
 
@@ -202,7 +203,7 @@ namespace smart2_Firmware_Updater
                     try
                     {
                         Retry.When<TimeoutException>(67, 50, delegate {
-                            cmd.Execute(new com.callalix.smart.command.ReadVersion(), 100, false);
+                            cmd.Execute(new ReadVersion(), 100, false);
                         });
                     }
                     catch (FatalResponseException)
@@ -214,7 +215,7 @@ namespace smart2_Firmware_Updater
                 }
                 if (tries <= 0)
                 {
-                    throw new System.Exception("Could not connect to smart.");
+                    throw new Exception("Could not connect to smart.");
                 }
             }
 
